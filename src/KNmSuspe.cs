@@ -49,18 +49,22 @@ namespace KNmSuspeBD
         #region IAppServer Members
         /// <summary>
         /// Keeps both values so InicializaServer can build a new channel after the session is lost.
-        /// It must be called before any other member, or com is null.
+        /// It must be called before any other member, or com is null. A previous channel is aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmSuspeWCF>(valueA,valueB).Channel;
         }
 
         /// <summary>
-        /// On a communication failure or timeout, the call is retried once after reconnecting. An
-        /// exception thrown by that retry leaves the method unwrapped, not as a COMException.
+        /// On a communication failure, the call is retried once after reconnecting. An exception
+        /// thrown by that retry leaves the method unwrapped, not as a COMException. A timeout
+        /// reconnects and is reported with the inactivity text; the delta is not sent again, as the
+        /// server may already have applied it.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -87,14 +91,10 @@ namespace KNmSuspeBD
                 else
                     return res;
             }
-            catch (TimeoutException )
+            catch (TimeoutException t)
             {
                 this.InicializaServer();
-                res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (res == null)
-                    return System.DBNull.Value;
-                else
-                    return res;
+                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -103,7 +103,8 @@ namespace KNmSuspeBD
         }
 
         /// <summary>
-        /// Same single retry as AS_ApplyUpdates, for both communication failures and timeouts.
+        /// Retries once after reconnecting, for both communication failures and timeouts. An
+        /// exception thrown by that retry leaves the method unwrapped.
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
@@ -529,9 +530,10 @@ namespace KNmSuspeBD
         }
 
         /// <summary>
-        /// Retries once after a reconnect on a communication failure or timeout. The retry repeats
-        /// the cast and the call in full, so the query runs a second time. Exceptions from the
-        /// retry leave unwrapped.
+        /// Retries once after a reconnect on a communication failure. The retry repeats the cast and
+        /// the call in full, so the query runs a second time. Exceptions from the retry leave
+        /// unwrapped. A timeout reconnects and is reported with the inactivity text; the statement
+        /// is not sent again, as the server may already have run it.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -558,15 +560,10 @@ namespace KNmSuspeBD
                 pDataOUT = parametrosOut;
                 return resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException t)
             {
                 this.InicializaServer();
-                object[] parametrosIn = (object[])pDataIN;
-                object[] parametrosOut;
-                int resultado;
-                resultado = com.EjecutarSQL(parametrosIn, out parametrosOut, out pStError);
-                pDataOUT = parametrosOut;
-                return resultado;
+                throw new COMException(t.GetType().FullName + "  " + this.Message);
             }           
             catch (Exception e)
             {

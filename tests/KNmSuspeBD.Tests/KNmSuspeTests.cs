@@ -150,11 +150,18 @@ namespace KNmSuspeBD.Tests
             object datosOut;
             string error;
             ReiniciarHost();
+            COMException e = Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "SELECT 1" }, out datosOut, out error));
+            Assert.EndsWith("por favor ingrese nuevamente", e.Message);
             Assert.Equal(0, servidor.EjecutarSQL(new object[] { "SELECT 1" }, out datosOut, out error));
+
+            int errores;
+            ReiniciarHost();
+            Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates(proveedor, Encoding.UTF8.GetBytes("uno"), 0, out errores, ref ownerData));
+            Assert.Equal(0, servidor.AS_GetParams(proveedor, ref ownerData));
 
             Assert.Equal(1, Login("", out datosOut, out error));
             ReiniciarHost();
-            COMException e = Assert.Throws<COMException>(() => servidor.AS_GetRecords(proveedor, -1, out registros, 0, "", ref parametros, ref ownerData));
+            e = Assert.Throws<COMException>(() => servidor.AS_GetRecords(proveedor, -1, out registros, 0, "", ref parametros, ref ownerData));
             Assert.Equal("Usuario no válido", e.Message);
         }
 
