@@ -14,7 +14,7 @@ namespace KNmSuspeBD
         /// Inactivity text shown to the user when a call times out or, in some methods, loses its
         /// connection. Each method appends it to the exception type name.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private ServiceReference.IKNmSuspeWCF com;
         private object g_data_in;
         private object g_data_out;
@@ -94,7 +94,7 @@ namespace KNmSuspeBD
             catch (TimeoutException t)
             {
                 this.InicializaServer();
-                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -186,7 +186,7 @@ namespace KNmSuspeBD
             }
             catch (TimeoutException t)
             {
-                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -214,7 +214,7 @@ namespace KNmSuspeBD
             }
             catch (TimeoutException t)
             {
-                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -242,7 +242,7 @@ namespace KNmSuspeBD
             }
             catch (TimeoutException t)
             {
-                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -270,7 +270,7 @@ namespace KNmSuspeBD
             }
             catch (TimeoutException t)
             {
-                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -298,7 +298,7 @@ namespace KNmSuspeBD
             }
             catch (TimeoutException t)
             {
-                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -376,11 +376,11 @@ namespace KNmSuspeBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + this.Message);
+                throw new COMException(t.GetType().FullName + this.MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -404,11 +404,11 @@ namespace KNmSuspeBD
             } 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -428,11 +428,11 @@ namespace KNmSuspeBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -459,11 +459,11 @@ namespace KNmSuspeBD
             } 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -489,11 +489,11 @@ namespace KNmSuspeBD
             } 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " +this.Message);
+                throw new COMException(e.GetType().FullName + "  " +this.MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -517,11 +517,11 @@ namespace KNmSuspeBD
             } 
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " +this.Message);
+                throw new COMException(e.GetType().FullName + "  " +this.MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -563,7 +563,7 @@ namespace KNmSuspeBD
             catch (TimeoutException t)
             {
                 this.InicializaServer();
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
             }           
             catch (Exception e)
             {
