@@ -19,8 +19,8 @@ namespace KNmSuspeBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmSuspe()
         {
@@ -35,7 +35,7 @@ namespace KNmSuspeBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA,g_valueB );
+            this.Set_Appserver(g_host,g_port );
             // g_data_in is whatever the client last passed to ProgramLogin. If ProgramLogin was
             // never called it is null, and the cast inside ProgramLogin gives a null array to the
             // service.
@@ -53,8 +53,8 @@ namespace KNmSuspeBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmSuspeWCF>(valueA,valueB).Channel;

@@ -3,15 +3,14 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the WCF channel of contract T to net.tcp://valueA:valueB/ followed by the contract's
-    /// name, where valueA is the server's host name and valueB its port.
+    /// Builds the WCF channel of contract T to net.tcp://host:port/ followed by the contract's name.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             Channel = factory.CreateChannel();
         }
 
