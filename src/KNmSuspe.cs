@@ -115,7 +115,7 @@ namespace KNmSuspeBD
             if (Params is System.DBNull)
                 Params = "";
             object[] parametros;
-            if (Params is object[] && ! (Params is System.DBNull))
+            if (Params is object[])
                 parametros = (object[])Params;
             else
             {
@@ -331,13 +331,13 @@ namespace KNmSuspeBD
             }
             catch (CommunicationException e)
             {
-                p_data_out = (object) 0;
+                p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
             }
             catch (TimeoutException t)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = t.Message;
                 return 0;
             }
@@ -479,9 +479,7 @@ namespace KNmSuspeBD
             try
             {
                 object[] parametrosIn = (object[])pDataIN;
-                int resultado;                
-                resultado = com.GenerarRMT(parametrosIn);
-                return resultado;
+                return com.GenerarRMT(parametrosIn);
             } 
             catch (FaultException e)
             {
